@@ -1,0 +1,171 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using Plugin.App.Interfaces;
+using Clients.MineTra.Interfaces;
+using Clients.MineTra.Models;
+using Polly;
+using Resto.Front.Api;
+using Serilog;
+using System.Net.WebSockets;
+
+namespace Plugin.App.Services
+{
+    /// <summary>
+    /// Reads categories and dishes from the terminal and pushes them to the kitchen service, each
+    /// with its own retry loop.
+    /// </summary>
+    public sealed class NomenclatureService: INomenclatureService
+    {
+        private readonly IOperationService _operationService;
+        private readonly INomenclatureClient _nomenclatureClient;
+        private readonly ILogger _logger;
+
+        public NomenclatureService(IOperationService operationService, INomenclatureClient nomenclatureClient, ILogger logger)
+        {
+            _operationService = operationService;
+            _nomenclatureClient = nomenclatureClient;
+            _logger = logger;
+        }
+
+        /// <summary>
+        /// Only a thrown exception turns into TimeoutException, which is what the retry policy in
+        /// TrySendItems handles; a non-204 reply just returns false and is not retried.
+        /// </summary>
+        private bool SendItems(List<Item> items)
+        {
+            try
+            {
+                var response = _nomenclatureClient.SendItems(items);
+                var success = response.StatusCode == HttpStatusCode.NoContent;
+                
+                if (success)
+                {
+                    _logger.Information("Попытка отправить {Count} блюд закончилась успешно", items.Count());
+                }
+
+                return success;
+            }
+            catch (Exception ex)
+            {
+                _logger.Error(ex, "Ошибка при попытке отправить блюда: {ErrorMessage}", ex.Message);
+                // The original exception is logged just above and then replaced, so the retry
+                // callback only ever sees a TimeoutException.
+                throw new TimeoutException();
+            }
+        }
+        
+        /// <summary>
+        /// Items are read once before the loop, so every retry resends the same snapshot. 75
+        /// retries at 25 s each can block this thread for about 31 minutes.
+        /// </summary>
+        public void TrySendItems()
+        {
+            var items = GetItems();
+            var correlationId = Guid.NewGuid();
+            var retryPolicy = Policy.Handle<TimeoutException>()
+                                    .WaitAndRetry(75, retryAttempt => TimeSpan.FromSeconds(25),
+                                        (ex, timeSpan, retryNumber, context) =>
+                                        {
+                                            _logger.Information(
+                                                "Order sending failed. ErrorType={ErrorType}. ErrorMessage={ErrorMessage}. Waiting {TimeSpan} before retrying. Attempt number {RetryNumber}.",
+                                                ex.GetType(), ex.Message, timeSpan, retryNumber
+                                            );
+                                        });
+            try
+            {
+                // The bool from SendItems is discarded, so a non-204 reply ends the loop without
+                // retrying.
+                retryPolicy.Execute(() =>
+                {
+                    SendItems(items);
+                });
+            }
+            catch (Exception ex)
+            {
+                Log.Error(ex,"Items sending failed.: {ErrorMessage}", ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// Unlike SendItems, this catches every exception and returns false, so nothing reaches the
+        /// retry policy from here.
+        /// </summary>
+        private bool SendCategories(List<Category> categories)
+        {
+            try
+            {
+                var response = _nomenclatureClient.SendCategories(categories);
+                var success = response.StatusCode == HttpStatusCode.NoContent;
+                
+                if (success)
+                {
+                    _logger.Information("Попытка отправить {Count} категорий закончилась успешно", categories.Count());
+                }
+
+                return success;
+            }
+            catch (Exception ex)
+            {
+                _logger.Error(ex, "Ошибка при попытке отправить категории: {ErrorMessage}", ex.Message);
+                return false;
+            }
+        }
+        
+        /// <summary>
+        /// The policy retries on TimeoutException or WebSocketException, but SendCategories catches
+        /// all exceptions itself, so the loop runs only once.
+        /// </summary>
+        public void TrySendCategories()
+        {
+            var categories = GetCategories();
+            var correlationId = Guid.NewGuid();
+            var retryPolicy = Policy.Handle<TimeoutException>().Or<WebSocketException>()
+                                    .WaitAndRetry(75, retryAttempt => TimeSpan.FromSeconds(25),
+                                        (ex, timeSpan, retryNumber, context) =>
+                                        {
+                                            _logger.Information(
+                                                "Order sending failed. ErrorType={ErrorType}. ErrorMessage={ErrorMessage}. Waiting {TimeSpan} before retrying. Attempt number {RetryNumber}.",
+                                                ex.GetType(), ex.Message, timeSpan, retryNumber
+                                            );
+                                        });
+            try
+            {
+                retryPolicy.Execute(() =>
+                {
+                    SendCategories(categories);
+                });
+            }
+            catch (Exception ex)
+            {
+                Log.Error(ex,"Categories sending failed.: {ErrorMessage}", ex.Message);
+            }
+        }
+        
+        /// <summary>
+        /// One Category is built per terminal category; an empty list is still sent.
+        /// </summary>
+        private List<Category> GetCategories()
+        {
+            var categoryMapped = _operationService.GetProductCategories()
+                                       .Select(x => new Category(x))
+                                       .ToList();
+
+            _logger.Information("Получен список из {Count} категорий", categoryMapped.Count);
+
+            return categoryMapped;
+        }
+
+        private List<Item> GetItems()
+        {
+            var itemsMapped = _operationService.GetAllProducts()
+                                 .Select(x => new Item(x))
+                                 .ToList();
+
+            _logger.Information("Получен список из {Count} блюд", itemsMapped.Count);
+            
+            return itemsMapped;
+        }
+    }
+}
