@@ -20,16 +20,13 @@ using Resto.Front.Api.UI;
 using DynamicData.Binding;
 
 using Plugin.App.Enums;
-using Plugin.App.Factories;
 using Plugin.App.Interfaces;
 
 using Clients.MineTra.Models;
 using Clients.MineTra.Interfaces;
 
 using Plugin.Sdk;
-using Plugin.Sdk.Settings;
 using Plugin.Sdk.Wpf;
-using Plugin.Sdk.Wpf.Domain;
 using Plugin.Sdk.Services;
 using Plugin.Sdk.Wpf.Interfaces;
 using Plugin.Sdk.Wpf.ViewModels;

@@ -1,0 +1,89 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using Autofac;
+using Clients.MineTra.Models.Order;
+using Plugin.App.Services.Configs;
+using Plugin.App.Workers;
+using Plugin.Sdk.Wpf;
+using Resto.Front.Api.Data.Brd;
+using Serilog;
+using Xunit;
+
+namespace Plugin.Tests
+{
+    /// <summary>
+    /// The rules that the plugin's jobs rest on.
+    /// </summary>
+    public class RuleTests
+    {
+        [Fact]
+        public void ConfigurationFallsBackToTheBaseFileThenToTheDefault()
+        {
+            using (var run = new PluginRun())
+            {
+                File.Delete(Path.Combine(run.DataDirectory, "minetra_config.xml"));
+                var withoutFiles = NewConfigurationService(run);
+
+                Assert.Equal("https://server.ru", withoutFiles.Load().Server);
+                Assert.False(withoutFiles.IsConfigurated());
+
+                File.WriteAllText(Path.Combine(run.DataDirectory, "base.minetra_config.xml"),
+                    "<MineTraConfig><Server>http://127.0.0.1:9/</Server><Token>base</Token></MineTraConfig>");
+                var withBaseFile = NewConfigurationService(run);
+
+                Assert.Equal("http://127.0.0.1:9/", withBaseFile.Load().Server);
+                Assert.True(withBaseFile.IsConfigurated());
+            }
+        }
+
+        [Fact]
+        public void FailedOrderSendWarnsAndTheSameOrdersGoAgainOnTheNextTick()
+        {
+            using (var run = new PluginRun())
+            {
+                var worker = PluginContext.Container.Resolve<OrderSendWorker>();
+                run.Front.ChangeOrder("order.json");
+
+                run.Peer.Status = HttpStatusCode.InternalServerError;
+                worker.Elapsed();
+                run.Peer.Status = HttpStatusCode.NoContent;
+                worker.Elapsed();
+
+                var sent = run.Peer.Requests.Where(request => request.Path.EndsWith("upsert_batch")).ToList();
+                Assert.Contains("Не удалось отправить данные", run.Output);
+                Assert.Equal(2, sent.Count);
+                Assert.All(sent, request => Assert.Contains($"\"id\":\"{PluginRun.OrderId}\",\"version_id\":1", request.Body));
+            }
+        }
+
+        [Fact]
+        public void OrderSummaryHasDeliveryFieldsOnlyForDeliveryOrdersAndConvertsEachItemKind()
+        {
+            using (var run = new PluginRun())
+            {
+                var plain = OrderSummary.FromIikoOrder(run.Front.ChangeOrder("order.json"));
+                var delivery = OrderSummary.FromIikoOrder(run.Front.ChangeOrder("delivery.json"));
+
+                Assert.Equal(Guid.Empty, plain.DeliveryId);
+                Assert.Null(plain.Address);
+                Assert.Null(plain.Duration);
+                Assert.Equal(Guid.Parse("af82b3c4-d5e6-47f8-890a-1b2c3d4e5f60"), delivery.DeliveryId);
+                Assert.Equal(DeliveryStatus.Waiting, delivery.DeliveryStatus);
+                Assert.Equal(TimeSpan.FromMinutes(40), delivery.Duration);
+                Assert.NotNull(delivery.Address);
+                Assert.Equal(new[] { "101", "102", null }, plain.Items.Select(item => item.Number));
+                Assert.Equal(new[] { 2m, 1m, 0m }, plain.Items.Select(item => item.Amount));
+                Assert.Equal(TimeSpan.FromMinutes(12), plain.Items[0].CookingTime);
+                Assert.Equal(Guid.Parse("8d6091a2-b3c4-45d6-a7e8-f90a1b2c3d4e"), plain.Items[2].Id);
+            }
+        }
+
+        private static MineTraConfigurationService NewConfigurationService(PluginRun run)
+        {
+            return new MineTraConfigurationService(run.Front, PluginRun.NewCache(), run.Front,
+                new LoggerConfiguration().CreateLogger());
+        }
+    }
+}
