@@ -6,7 +6,6 @@ using Clients.MineTra.Models;
 using Plugin.App.Services.Configs;
 using Plugin.App.Workers;
 using Plugin.Sdk.Wpf;
-using Serilog;
 using Xunit;
 
 namespace Plugin.Tests
@@ -152,8 +151,7 @@ namespace Plugin.Tests
                 PluginContext.Container.Resolve<MineTraConfigurationService>()
                              .Save(new MineTraConfig { Server = "http://127.0.0.1:5080/", Token = "typed" });
 
-                var loaded = new MineTraConfigurationService(run.Front, PluginRun.NewCache(), run.Front,
-                    new LoggerConfiguration().CreateLogger()).Load();
+                var loaded = run.NewConfigurationService().Load();
 
                 Assert.Equal("http://127.0.0.1:5080/", loaded.Server);
                 Assert.Equal(PluginRun.GroupId, loaded.Token);

@@ -5,6 +5,8 @@ using LazyCache;
 using LazyCache.Providers;
 using Microsoft.Extensions.Caching.Memory;
 using Plugin.App;
+using Plugin.App.Services.Configs;
+using Serilog;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -63,9 +65,14 @@ namespace Plugin.Tests
             }
         }
 
-        public static IAppCache NewCache()
+        /// <summary>
+        /// A configuration service of its own, with an empty cache, on this run's data folder.
+        /// </summary>
+        public MineTraConfigurationService NewConfigurationService()
         {
-            return new CachingService(new MemoryCacheProvider(new MemoryCache(new MemoryCacheOptions())));
+            return new MineTraConfigurationService(Front,
+                new CachingService(new MemoryCacheProvider(new MemoryCache(new MemoryCacheOptions()))), Front,
+                new LoggerConfiguration().CreateLogger());
         }
 
         public void Dispose()

@@ -4,11 +4,9 @@ using System.Linq;
 using System.Net;
 using Autofac;
 using Clients.MineTra.Models.Order;
-using Plugin.App.Services.Configs;
 using Plugin.App.Workers;
 using Plugin.Sdk.Wpf;
 using Resto.Front.Api.Data.Brd;
-using Serilog;
 using Xunit;
 
 namespace Plugin.Tests
@@ -24,14 +22,14 @@ namespace Plugin.Tests
             using (var run = new PluginRun())
             {
                 File.Delete(Path.Combine(run.DataDirectory, "minetra_config.xml"));
-                var withoutFiles = NewConfigurationService(run);
+                var withoutFiles = run.NewConfigurationService();
 
                 Assert.Equal("https://server.ru", withoutFiles.Load().Server);
                 Assert.False(withoutFiles.IsConfigurated());
 
                 File.WriteAllText(Path.Combine(run.DataDirectory, "base.minetra_config.xml"),
                     "<MineTraConfig><Server>http://127.0.0.1:9/</Server><Token>base</Token></MineTraConfig>");
-                var withBaseFile = NewConfigurationService(run);
+                var withBaseFile = run.NewConfigurationService();
 
                 Assert.Equal("http://127.0.0.1:9/", withBaseFile.Load().Server);
                 Assert.True(withBaseFile.IsConfigurated());
@@ -78,12 +76,6 @@ namespace Plugin.Tests
                 Assert.Equal(TimeSpan.FromMinutes(12), plain.Items[0].CookingTime);
                 Assert.Equal(Guid.Parse("8d6091a2-b3c4-45d6-a7e8-f90a1b2c3d4e"), plain.Items[2].Id);
             }
-        }
-
-        private static MineTraConfigurationService NewConfigurationService(PluginRun run)
-        {
-            return new MineTraConfigurationService(run.Front, PluginRun.NewCache(), run.Front,
-                new LoggerConfiguration().CreateLogger());
         }
     }
 }
