@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Reactive.Concurrency;
 using System.Reactive.Disposables;
 using Autofac;
 using Clients.MineTra.Clients;
@@ -113,6 +114,8 @@ namespace Plugin.App
 
         private static void OpenConfigurator(IViewManager viewManager)
         {
+            // The front program calls this on its UI thread; the screen and view model take the scheduler when made.
+            RxApp.MainThreadScheduler = DispatcherScheduler.Current;
             var screen = new AppRouterScreen(new SimpleResourceService());
             var viewModel = PluginContext.Container.Resolve<MineTraConfiguratorViewModel>(
                 TypedParameter.From<IScreen>(screen), TypedParameter.From(viewManager));

@@ -5,7 +5,10 @@ using Autofac;
 using Clients.MineTra.Models;
 using Plugin.App.Services.Configs;
 using Plugin.App.Workers;
+using Plugin.App.Wpf.ViewModels;
 using Plugin.Sdk.Wpf;
+using ReactiveUI;
+using Resto.Front.Api.UI;
 using Xunit;
 
 namespace Plugin.Tests
@@ -156,6 +159,27 @@ namespace Plugin.Tests
                 Assert.Equal("http://127.0.0.1:5080/", loaded.Server);
                 Assert.Equal(PluginRun.GroupId, loaded.Token);
             }
+        }
+
+        [Fact]
+        public void ConfiguratorStopTickSendsAPauseOfItsHours()
+        {
+            using (var run = new PluginRun())
+            {
+                var viewModel = PluginContext.Container.Resolve<MineTraConfiguratorViewModel>(
+                    TypedParameter.From<IScreen>(new Screen()), new TypedParameter(typeof(IViewManager), null));
+
+                viewModel.IsUpdatingFromServer = false;
+                viewModel.StopHours = 2;
+                viewModel.IsStopped = true;
+
+                Assert.Equal("{\"pause_minutes\":120}", run.Peer.WaitFor("/api/v1/plugins/restaurant/pause").Body);
+            }
+        }
+
+        private sealed class Screen : IScreen
+        {
+            public RoutingState Router { get; } = new RoutingState();
         }
     }
 }
