@@ -6,6 +6,7 @@ using LazyCache.Providers;
 using Microsoft.Extensions.Caching.Memory;
 using Plugin.App;
 using Plugin.App.Services.Configs;
+using Polly.Utilities;
 using Serilog;
 using Xunit;
 
@@ -75,8 +76,17 @@ namespace Plugin.Tests
                 new LoggerConfiguration().CreateLogger());
         }
 
+        /// <summary>
+        /// Until Dispose, a retry goes again at once instead of after its wait.
+        /// </summary>
+        public void RetryAtOnce()
+        {
+            SystemClock.Sleep = (timeSpan, token) => { };
+        }
+
         public void Dispose()
         {
+            SystemClock.Reset();
             Plugin?.Dispose();
             Peer.Dispose();
             Console.SetOut(_console);

@@ -1,7 +1,9 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Threading;
 using Autofac;
 using Clients.MineTra.Models.Order;
 using Plugin.App.Workers;
@@ -37,13 +39,35 @@ namespace Plugin.Tests
         }
 
         [Fact]
-        public void FailedOrderSendWarnsAndTheSameOrdersGoAgainOnTheNextTick()
+        public void FailedMenuSendIsRetriedThenReported()
+        {
+            using (var run = new PluginRun())
+            {
+                run.RetryAtOnce();
+                run.Peer.Status = HttpStatusCode.InternalServerError;
+                run.Front.OpenShift();
+
+                var watch = Stopwatch.StartNew();
+                while (!(run.Log.Contains("Categories sending failed") && run.Log.Contains("Items sending failed"))
+                       && watch.Elapsed < TimeSpan.FromSeconds(30))
+                    Thread.Sleep(50);
+
+                Assert.Contains("Categories sending failed", run.Log);
+                Assert.Contains("Items sending failed", run.Log);
+                Assert.Equal(76, run.Peer.Requests.Count(request => request.Path.EndsWith("menu/categories")));
+                Assert.Equal(76, run.Peer.Requests.Count(request => request.Path.EndsWith("menu/items")));
+            }
+        }
+
+        [Fact]
+        public void FailedOrderSendIsRetriedWarnsAndTheSameOrdersGoAgainOnTheNextTick()
         {
             using (var run = new PluginRun())
             {
                 var worker = PluginContext.Container.Resolve<OrderSendWorker>();
                 run.Front.ChangeOrder("order.json");
 
+                run.RetryAtOnce();
                 run.Peer.Status = HttpStatusCode.InternalServerError;
                 worker.Elapsed();
                 run.Peer.Status = HttpStatusCode.NoContent;
@@ -51,7 +75,7 @@ namespace Plugin.Tests
 
                 var sent = run.Peer.Requests.Where(request => request.Path.EndsWith("upsert_batch")).ToList();
                 Assert.Contains("Не удалось отправить данные", run.Output);
-                Assert.Equal(2, sent.Count);
+                Assert.Equal(4, sent.Count);
                 Assert.All(sent, request => Assert.Contains($"\"id\":\"{PluginRun.OrderId}\",\"version_id\":1", request.Body));
             }
         }

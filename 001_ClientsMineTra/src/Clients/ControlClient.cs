@@ -143,15 +143,15 @@ namespace Clients.MineTra.Clients
         {
             try
             {
-                var request = new RestRequest {Resource = UriPathApiStatus, Method = Method.Get};
+                // A client of its own for the given server, so this client's server stays as configured.
+                var mineTraConfig = new MineTraConfig {Server = server, Token = MineTraConfig.Token};
 
-                RestClient.Options.BaseUrl = new Uri(server);
-                return RestClient.Execute<StatusData>(request, Logger);
+                return new ControlClient(mineTraConfig, Logger, AppCache).GetStatus();
             }
             catch (Exception ex)
             {
                 Logger.Error(ex, "An error occurred while trying to connect to server {Server}: {ErrorMessage}",
-                    RestClient.Options.BaseUrl.ToString(), ex.Message);
+                    server, ex.Message);
                 return new RestResponse<StatusData>() {ErrorException = ex, ErrorMessage = ex.Message};
             }
         }

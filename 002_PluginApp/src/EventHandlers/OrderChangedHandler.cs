@@ -56,10 +56,17 @@ namespace Plugin.App.EventHandlers
                           .Select(item => item.Entity)
                           .Subscribe(item =>
                            {
-                               // Kitchen orders are named by the revision of their base order; if
-                               // the lookup throws, the exception goes into the Rx subscription.
-                               var order = operationService.GetOrderById(item.BaseOrderId);
-                               OnEntityChanged(item, $"{order.Revision}");
+                               // Kitchen orders are named by the revision of their base order; a
+                               // failed lookup is logged so the subscription goes on.
+                               try
+                               {
+                                   var order = operationService.GetOrderById(item.BaseOrderId);
+                                   OnEntityChanged(item, $"{order.Revision}");
+                               }
+                               catch (Exception e)
+                               {
+                                   _logger.Error(e, e.Message);
+                               }
                            }));
 
             _subscription = disposables;

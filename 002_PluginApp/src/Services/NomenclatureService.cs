@@ -30,8 +30,8 @@ namespace Plugin.App.Services
         }
 
         /// <summary>
-        /// Only a thrown exception turns into TimeoutException, which is what the retry policy in
-        /// TrySendItems handles; a non-204 reply just returns false and is not retried.
+        /// A thrown exception turns into TimeoutException, which is what the retry policy in
+        /// TrySendItems handles; a non-204 reply returns false, which TrySendItems retries too.
         /// </summary>
         private bool SendItems(List<Item> items)
         {
@@ -75,11 +75,10 @@ namespace Plugin.App.Services
                                         });
             try
             {
-                // The bool from SendItems is discarded, so a non-204 reply ends the loop without
-                // retrying.
+                // A non-204 reply is retried like a thrown exception.
                 retryPolicy.Execute(() =>
                 {
-                    SendItems(items);
+                    if (!SendItems(items)) throw new TimeoutException();
                 });
             }
             catch (Exception ex)
@@ -89,8 +88,8 @@ namespace Plugin.App.Services
         }
 
         /// <summary>
-        /// Unlike SendItems, this catches every exception and returns false, so nothing reaches the
-        /// retry policy from here.
+        /// Unlike SendItems, this catches every exception and returns false; TrySendCategories
+        /// retries a false result.
         /// </summary>
         private bool SendCategories(List<Category> categories)
         {
@@ -114,8 +113,8 @@ namespace Plugin.App.Services
         }
         
         /// <summary>
-        /// The policy retries on TimeoutException or WebSocketException, but SendCategories catches
-        /// all exceptions itself, so the loop runs only once.
+        /// The policy retries on TimeoutException or WebSocketException; a false result from
+        /// SendCategories, a non-204 reply or an exception, is retried as a TimeoutException.
         /// </summary>
         public void TrySendCategories()
         {
@@ -134,7 +133,7 @@ namespace Plugin.App.Services
             {
                 retryPolicy.Execute(() =>
                 {
-                    SendCategories(categories);
+                    if (!SendCategories(categories)) throw new TimeoutException();
                 });
             }
             catch (Exception ex)

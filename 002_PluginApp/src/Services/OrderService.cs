@@ -27,8 +27,8 @@ namespace Plugin.App.Services
         }
         
         /// <summary>
-        /// Only a 204 reply counts as success. Exceptions are logged and turned into false, so they
-        /// never reach the retry policy.
+        /// Only a 204 reply counts as success. Exceptions are logged and turned into false, which
+        /// TrySendOrders retries.
         /// </summary>
         private bool SendOrders(OrdersParam orders)
         {
@@ -72,6 +72,7 @@ namespace Plugin.App.Services
                 retryPolicy.Execute(() =>
                 {
                     success = SendOrders(eKitchenOrderSummaryParam);
+                    if (!success) throw new TimeoutException();
                 });
                 // success holds the result of the last attempt that ran.
                 return success;

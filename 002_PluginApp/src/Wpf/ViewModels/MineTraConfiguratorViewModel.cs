@@ -325,8 +325,10 @@ namespace Plugin.App.Wpf.ViewModels
                             );
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        _logger.Error(ex, ex.Message);
+
                         Dispatcher.Invoke(
                             () =>
                             {
