@@ -74,7 +74,7 @@ namespace Plugin.App.Services
                     success = SendOrders(eKitchenOrderSummaryParam);
                     if (!success) throw new TimeoutException();
                 });
-                // success holds the result of the last attempt that ran.
+                // Execute returns only after an attempt succeeded, so success is true here.
                 return success;
             }
             catch (Exception ex)
