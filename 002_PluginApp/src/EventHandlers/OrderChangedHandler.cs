@@ -95,31 +95,31 @@ namespace Plugin.App.EventHandlers
                 var diffJson = new JsonDiffPatch().Diff(lastJ, currentJ)
                                                   .ToJson(Formatting.Indented);
 
-                var dir = Path.Combine(_pluginIntegrationService.GetDataStorageDirectoryPath(), typeName);
+                var dirType = Path.Combine(_pluginIntegrationService.GetDataStorageDirectoryPath(), typeName);
                 // Folders are per day from the local clock, so one order that spans midnight is
                 // split across two date folders.
-                var dir2 = Path.Combine(dir, DateTime.Now.ToString("dd.MM.yyyy"));
-                var dir3 = Path.Combine(dir2, $"{entity.Id}");
-                var dirStates = Path.Combine(dir3, "States");
-                var dirDiffs = Path.Combine(dir3, "Differences");
+                var dirDate = Path.Combine(dirType, DateTime.Now.ToString("dd.MM.yyyy"));
+                var dirEntity = Path.Combine(dirDate, $"{entity.Id}");
+                var dirStates = Path.Combine(dirEntity, "States");
+                var dirDiffs = Path.Combine(dirEntity, "Differences");
                 // File name is the revision then the ticks, for example "12 638000000000000000";
                 // the ticks keep repeated saves of the same revision from overwriting each other.
-                var fileUrlStates = Path.Combine(dirStates, $"{prefix} {ticks}");
-                var fileUrlDiffs = Path.Combine(dirDiffs, $"{prefix} {ticks}");
+                var fileStates = Path.Combine(dirStates, $"{prefix} {ticks}");
+                var fileDiffs = Path.Combine(dirDiffs, $"{prefix} {ticks}");
 
-                if (!Directory.Exists(dir))
+                if (!Directory.Exists(dirType))
                 {
-                    Directory.CreateDirectory(dir);
+                    Directory.CreateDirectory(dirType);
                 }
 
-                if (!Directory.Exists(dir2))
+                if (!Directory.Exists(dirDate))
                 {
-                    Directory.CreateDirectory(dir2);
+                    Directory.CreateDirectory(dirDate);
                 }
 
-                if (!Directory.Exists(dir3))
+                if (!Directory.Exists(dirEntity))
                 {
-                    Directory.CreateDirectory(dir3);
+                    Directory.CreateDirectory(dirEntity);
                 }
 
                 if (!Directory.Exists(dirStates))
@@ -132,8 +132,8 @@ namespace Plugin.App.EventHandlers
                     Directory.CreateDirectory(dirDiffs);
                 }
 
-                File.WriteAllText(fileUrlStates, currentJson);
-                File.WriteAllText(fileUrlDiffs, diffJson);
+                File.WriteAllText(fileStates, currentJson);
+                File.WriteAllText(fileDiffs, diffJson);
             }
             catch (Exception e)
             {

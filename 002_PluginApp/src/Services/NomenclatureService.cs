@@ -63,7 +63,6 @@ namespace Plugin.App.Services
         public void TrySendItems()
         {
             var items = GetItems();
-            var correlationId = Guid.NewGuid();
             var retryPolicy = Policy.Handle<TimeoutException>()
                                     .WaitAndRetry(75, retryAttempt => TimeSpan.FromSeconds(25),
                                         (ex, timeSpan, retryNumber, context) =>
@@ -119,7 +118,6 @@ namespace Plugin.App.Services
         public void TrySendCategories()
         {
             var categories = GetCategories();
-            var correlationId = Guid.NewGuid();
             var retryPolicy = Policy.Handle<TimeoutException>().Or<WebSocketException>()
                                     .WaitAndRetry(75, retryAttempt => TimeSpan.FromSeconds(25),
                                         (ex, timeSpan, retryNumber, context) =>

@@ -51,11 +51,11 @@ namespace Plugin.App.Services
         /// method before the try block. 2 retries at 20 s each mean a blocking worst case of about
         /// 40 s.
         /// </summary>
-        public bool TrySendOrders(System.Collections.Generic.List<IOrder> orders)
+        public bool TrySendOrders(List<IOrder> orders)
         {
             var correlationId = Guid.NewGuid();
             var orderSummaries = orders.Select(x => OrderSummary.FromIikoOrder(x)).ToList();
-            var eKitchenOrderSummaryParam = new OrdersParam(orderSummaries, correlationId);
+            var ordersParam = new OrdersParam(orderSummaries, correlationId);
 
             var retryPolicy = Policy.Handle<TimeoutException>()
                                     .WaitAndRetry(2, retryAttempt => TimeSpan.FromSeconds(20),
@@ -71,7 +71,7 @@ namespace Plugin.App.Services
             {
                 retryPolicy.Execute(() =>
                 {
-                    success = SendOrders(eKitchenOrderSummaryParam);
+                    success = SendOrders(ordersParam);
                     if (!success) throw new TimeoutException();
                 });
                 // Execute returns only after an attempt succeeded, so success is true here.

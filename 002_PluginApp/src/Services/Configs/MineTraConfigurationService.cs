@@ -35,18 +35,15 @@ namespace Plugin.App.Services.Configs
         /// </summary>
         private string GetTerminalId()
         {
-            Guid hostIikoTerminalId;
             try
             {
-                hostIikoTerminalId = _operationService.GetTerminalsGroupById(_operationService.GetHostTerminal().Id)
-                                           .Id;
-                return hostIikoTerminalId.ToString();
+                return _operationService.GetTerminalsGroupById(_operationService.GetHostTerminal().Id)
+                                        .Id.ToString();
             }
             catch (Exception ex)
             {
                 _logger.Error(ex,"Failed to get host terminal id: {ErrorMessage}", ex.Message);
-                hostIikoTerminalId = Guid.Empty;
-                return hostIikoTerminalId.ToString();
+                return Guid.Empty.ToString();
             }
         }
         

@@ -65,7 +65,7 @@ namespace Plugin.App.Wpf.ViewModels
 
 
         public IObservable<bool> CanSaveConfigObservable { get; }
-        public Dispatcher Dispatcher => ((DispatcherObject)(HostScreen as AppRouterScreen).View).Dispatcher;
+        public Dispatcher Dispatcher => (HostScreen as AppRouterScreen).View.Dispatcher;
         public string UrlPathSegment => "MineTraConfiguratorView";
         public IScreen HostScreen { get; }
         public IViewManager ViewManager { get; }
@@ -78,7 +78,7 @@ namespace Plugin.App.Wpf.ViewModels
 
         public ReactiveCommand<Unit, Unit> LoadConfigCommand { get; }
         public ReactiveCommand<Unit, Unit> SaveConfigCommand { get; }
-        public ReactiveCommand<Unit, Unit> CloseCommand => ReactiveCommand.Create(((Window)(HostScreen as AppRouterScreen).View).Close);
+        public ReactiveCommand<Unit, Unit> CloseCommand => ReactiveCommand.Create((HostScreen as AppRouterScreen).View.Close);
 
 
         public MineTraConfiguratorViewModel(
@@ -311,7 +311,7 @@ namespace Plugin.App.Wpf.ViewModels
                                 {
                                     _dialogService.ShowNotification("ПЛАГИН УСПЕШНО АКТИВИРОВАН", "", "ХОРОШО");
 
-                                    ((Window)(HostScreen as AppRouterScreen).View).Close();
+                                    (HostScreen as AppRouterScreen).View.Close();
                                 }
                             );
                         }
