@@ -1,4 +1,4 @@
-// Stand-in for the kitchen server that the clients in 001_ClientsMineTra talk to, worked out from
+// Stand-in for the kitchen server that the clients in Clients.MineTra talk to, worked out from
 // their calls. Each point is known by the token in the Authorization header and kept in memory:
 // its pause and boost, its menu, its orders and its last ping. One line per request on standard
 // output. Start it with: dotnet run --project stubs/MineTraServer -- --urls http://127.0.0.1:5080
