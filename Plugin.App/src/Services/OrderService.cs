@@ -66,16 +66,14 @@ namespace Plugin.App.Services
                                                 ex.GetType(), ex.Message, timeSpan, retryNumber
                                             );
                                         });
-            var success = false;
             try
             {
+                // A failed attempt throws, so Execute returns only after one succeeded.
                 retryPolicy.Execute(() =>
                 {
-                    success = SendOrders(ordersParam);
-                    if (!success) throw new TimeoutException();
+                    if (!SendOrders(ordersParam)) throw new TimeoutException();
                 });
-                // Execute returns only after an attempt succeeded, so success is true here.
-                return success;
+                return true;
             }
             catch (Exception ex)
             {
